@@ -1,0 +1,34 @@
+using CommandLine;
+using System.Windows;
+
+namespace MeldeRen
+{
+	/// <summary>
+	/// Interaction logic for App.xaml
+	/// </summary>
+	public partial class App : Application
+	{
+		protected override void OnStartup(StartupEventArgs e)
+		{
+			base.OnStartup(e);
+
+			var arguments = e.Args;
+
+			// Only valid arguments open the main window. On a parse failure, Parser.Default prints
+			// its help and errors instead.
+			Parser.Default.ParseArguments<ArgsOptions>(arguments)
+				.WithParsed(o => {
+					LaunchApp(o);
+				})
+				.WithNotParsed((o) => {
+
+				});
+		}
+
+		private void LaunchApp(ArgsOptions o)
+		{
+			MainWindow window = new MainWindow(o);
+			window.Show();
+		}
+	}
+}
