@@ -3,17 +3,6 @@ using System.Linq;
 
 namespace MeldeRen
 {
-    public interface IAppVersion
-    {
-        short Major { get; }
-        short Minor { get; }
-        short Patch { get; }
-        mdlBuildType BuildType { get; }
-        short Build { get; }
-
-        string ToString();
-    }
-
     /// <summary>
     /// A five-part version: major.minor.patch.buildtype.build.
     /// </summary>

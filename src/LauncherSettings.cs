@@ -33,9 +33,9 @@ namespace MeldeRen
         }
         private void setEnviromentSuffix()
         {
-            // PROD gets no suffix. Every other environment gets "-" plus its name from
+            // Production gets no suffix. Every other environment gets "-" plus its name from
             // EnviromentUtil.
-            this.Enviroment_suffix_fs = (_enviroment == Enviroment.PROD)
+            this.Enviroment_suffix_fs = (_enviroment == Enviroment.Production)
                                         ? string.Empty
                                         : "-" + EnviromentUtil.GetEnviroment(_enviroment);
         }

@@ -35,6 +35,15 @@ namespace com.melroria.AutoUpdater
         public Mode UpdateMode { get; set; }
     }
 
+    /// <summary>
+    /// How a mandatory update is applied, read from the mode attribute.
+    /// </summary>
+    public enum Mode
+    {
+        Normal,
+        Forced
+    }
+
     public class CheckSum
     {
         [XmlText]
