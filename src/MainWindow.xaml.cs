@@ -360,6 +360,7 @@ namespace MeldeRen
 			}
 
 			LblUpdateFeature1.Content = sb.ToString();
+			PnlUpdateLog.Visibility = Visibility.Visible;
 			SetChangeLogURLCurrent();
 			this.Status = LauncherStatus.DownloadUpdate;
 			SetButtonPlayMessage(Status);
@@ -717,7 +718,7 @@ namespace MeldeRen
 			{
 				FrmWebView frm = new FrmWebView();
 				frm.Owner = this;
-				frm.SetURL("https://releasenotes.example/releasenotes/LorneLia_ReleaseNotes.htm");
+				frm.SetURL(_settings.ReleaseNotesURL);
 				frm.ShowDialog();
 			}
 		}
