@@ -14,14 +14,14 @@ namespace MeldeRen
 
 			var arguments = e.Args;
 
-			// Only valid arguments open the main window. On a parse failure, Parser.Default prints
-			// its help and errors instead.
+			// Only valid arguments open the main window. On a parse failure (or --help, --version),
+			// Parser.Default prints its help and errors and the application ends.
 			Parser.Default.ParseArguments<ArgsOptions>(arguments)
 				.WithParsed(o => {
 					LaunchApp(o);
 				})
 				.WithNotParsed((o) => {
-
+					Shutdown();
 				});
 		}
 
