@@ -27,11 +27,11 @@ namespace MeldeRen
         public string FileNameOnLineVersionLauncher { get; set; } = "launcher";
 
         /// <summary>
-        /// Returns a fixed string whatever the property values are.
+        /// Returns every setting with its name, as JSON.
         /// </summary>
         public string ToDebugString()
         {
-            return "ToDebugString";
+            return JsonConvert.SerializeObject(this);
         }
     }
 }

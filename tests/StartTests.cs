@@ -68,5 +68,17 @@ namespace MeldeRen.Tests
             settings.defaultEnviroment = Enviroment.Production;
             Assert.Equal("", settings.Enviroment_suffix_fs);
         }
+
+        [Fact]
+        public void DebugStringHoldsEverySettingWithItsName()
+        {
+            ISettings first = new Settings { UrlRepo = "http://127.0.0.1:8080", FileNameLauncherInstaller = "LorneLiaSetup-uat.exe" };
+            ISettings second = new Settings { UrlRepo = "http://127.0.0.1:9090" };
+
+            Assert.Contains("\"UrlRepo\":\"http://127.0.0.1:8080\"", first.ToDebugString());
+            Assert.Contains("\"FileNameLauncherInstaller\":\"LorneLiaSetup-uat.exe\"", first.ToDebugString());
+            Assert.Contains("\"APPNAME\":\"LorneLia\"", first.ToDebugString());
+            Assert.NotEqual(first.ToDebugString(), second.ToDebugString());
+        }
     }
 }
