@@ -75,10 +75,12 @@ namespace MeldeRen.Tests
             ISettings first = new Settings { UrlRepo = "http://127.0.0.1:8080", FileNameLauncherInstaller = "LorneLiaSetup-uat.exe" };
             ISettings second = new Settings { UrlRepo = "http://127.0.0.1:9090" };
 
-            Assert.Contains("\"UrlRepo\":\"http://127.0.0.1:8080\"", first.ToDebugString());
-            Assert.Contains("\"FileNameLauncherInstaller\":\"LorneLiaSetup-uat.exe\"", first.ToDebugString());
-            Assert.Contains("\"APPNAME\":\"LorneLia\"", first.ToDebugString());
-            Assert.NotEqual(first.ToDebugString(), second.ToDebugString());
+            string debug = first.ToDebugString();
+
+            Assert.Contains("\"UrlRepo\":\"http://127.0.0.1:8080\"", debug);
+            Assert.Contains("\"FileNameLauncherInstaller\":\"LorneLiaSetup-uat.exe\"", debug);
+            Assert.Contains("\"APPNAME\":\"LorneLia\"", debug);
+            Assert.NotEqual(debug, second.ToDebugString());
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using com.melroria.AutoUpdater;
 using MeldeRen.Network;
 using MeldeRen.Utility;
