@@ -51,13 +51,14 @@ namespace MeldeRen
                 this.BuildType = mdlBuildType.Release;
                 this.Build = 0;
             }
+            // Four parts, such as "1.2.3.Beta", mean build number 0.
             else if (version_pieces.Length > 3)
             {
                 this.Major = short.Parse(version_pieces[0]);
                 this.Minor = short.Parse(version_pieces[1]);
                 this.Patch = short.Parse(version_pieces[2]);
                 this.BuildType = (mdlBuildType)Enum.Parse(typeof(mdlBuildType), version_pieces[3], true);
-                this.Build = short.Parse(version_pieces[4]);
+                this.Build = version_pieces.Length > 4 ? short.Parse(version_pieces[4]) : (short)0;
             }
             else
             {

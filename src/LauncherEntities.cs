@@ -26,8 +26,8 @@ namespace MeldeRen
     public enum mdlBuildType
     {
         Development,
-        Beta,
         Alpha,
+        Beta,
         Release_Candidate,
         Release
     }

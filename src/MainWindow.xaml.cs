@@ -640,6 +640,7 @@ namespace MeldeRen
 
 					Status = LauncherStatus.UpdateFailed;
 					MessageBox.Show($"Error finishing download:\n {e}");
+					throw;
 				}
 				
 			});
@@ -670,23 +671,26 @@ namespace MeldeRen
 			_progress.ProgressChanged += Update_Unzip_Progress;
 			return Task.Run(() =>
 			{
-				Stream stream = response.GetResponseStream();
-				Stream fileStreamL = new FileStream(Save_Path, FileMode.Create);
-				byte[] buffer = new byte[1024];
-				long totalBytes = 0;
-
-				int bytesRead = stream.Read(buffer, 0, buffer.Length);
-				while (bytesRead > 0)
+				using (response)
+				using (Stream stream = response.GetResponseStream())
+				using (Stream fileStreamL = new FileStream(Save_Path, FileMode.Create))
 				{
-					fileStreamL.Write(buffer, 0, bytesRead);
-					totalBytes += bytesRead;
-					this.MainProgressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(this.SetProgressBar), (double)totalBytes);
-					bytesRead = stream.Read(buffer, 0, buffer.Length);
+					byte[] buffer = new byte[1024];
+					long totalBytes = 0;
+
+					int bytesRead = stream.Read(buffer, 0, buffer.Length);
+					while (bytesRead > 0)
+					{
+						fileStreamL.Write(buffer, 0, bytesRead);
+						totalBytes += bytesRead;
+						this.MainProgressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(this.SetProgressBar), (double)totalBytes);
+						bytesRead = stream.Read(buffer, 0, buffer.Length);
+					}
+
+
+					stream.Close();
+					fileStreamL.Close();
 				}
-
-
-				stream.Close();
-				fileStreamL.Close();
 			});
 		}
 

@@ -108,6 +108,8 @@ namespace MeldeRen.Tests
             var progress = new Recorder();
             Assert.Throws<IOException>(() => Zip("../evil.txt", "x").ExtractToDirectory(build, progress, true));
             Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+            Assert.Throws<IOException>(() => Zip("../Build2/evil.txt", "x").ExtractToDirectory(build, progress, true));
+            Assert.False(File.Exists(Path.Combine(root, "Build2", "evil.txt")));
             Assert.Empty(progress.Reports);
         }
 

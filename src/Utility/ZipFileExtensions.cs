@@ -36,9 +36,10 @@ namespace MeldeRen.Utility
                 throw new ArgumentNullException("destinationDirectoryName");
 
             // Creates the root if needed. FullName gives the absolute path used in the containment
-            // check below.
+            // check below; it ends in a separator, so a sibling folder such as Build2 beside Build
+            // does not pass it.
             DirectoryInfo di = Directory.CreateDirectory(destinationDirectoryName);
-            string destinationFullPath = di.FullName;
+            string destinationFullPath = di.FullName.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             int processed = 0;
             foreach (ZipArchiveEntry entry in source.Entries)
             {
