@@ -686,10 +686,6 @@ namespace MeldeRen
 						this.MainProgressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(this.SetProgressBar), (double)totalBytes);
 						bytesRead = stream.Read(buffer, 0, buffer.Length);
 					}
-
-
-					stream.Close();
-					fileStreamL.Close();
 				}
 			});
 		}
