@@ -701,7 +701,7 @@ namespace MeldeRen
 		public void SetProgressBar(double value)
 		{
 			MainProgressBar.Value = value;
-			var pc = Math.Round((double)value / MainProgressBar.Maximum * 100);
+			var pc = Math.Round(value / MainProgressBar.Maximum * 100);
 			LblPercent.Content = pc.ToString() + "%";
 		}
 		#endregion

@@ -27,9 +27,9 @@ namespace MeldeRen.Utility
 
                 using (MemoryStream msEncrypt = new MemoryStream())
                 {
-                    using (CryptoStream csEncrypt = new CryptoStream((Stream)msEncrypt, encrypter, CryptoStreamMode.Write))
+                    using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encrypter, CryptoStreamMode.Write))
                     {
-                        using (StreamWriter swEncrypt = new StreamWriter((Stream)csEncrypt))
+                        using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))
                         {
                             swEncrypt.Write(plainInput);
                         }
@@ -58,9 +58,9 @@ namespace MeldeRen.Utility
 
                 using (MemoryStream msDecrypted = new MemoryStream(buffer))
                 {
-                    using (CryptoStream csDecrypt = new CryptoStream((Stream)msDecrypted, decryptr, CryptoStreamMode.Read))
+                    using (CryptoStream csDecrypt = new CryptoStream(msDecrypted, decryptr, CryptoStreamMode.Read))
                     {
-                        using (StreamReader srDecrypt = new StreamReader((Stream)csDecrypt))
+                        using (StreamReader srDecrypt = new StreamReader(csDecrypt))
                         {
 
                             return srDecrypt.ReadToEnd();
