@@ -12,11 +12,9 @@ namespace MeldeRen
 		{
 			base.OnStartup(e);
 
-			var arguments = e.Args;
-
 			// Only valid arguments open the main window. On a parse failure (or --help, --version),
 			// Parser.Default prints its help and errors and the application ends.
-			Parser.Default.ParseArguments<ArgsOptions>(arguments)
+			Parser.Default.ParseArguments<ArgsOptions>(e.Args)
 				.WithParsed(o => {
 					LaunchApp(o);
 				})

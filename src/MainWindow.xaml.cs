@@ -661,8 +661,7 @@ namespace MeldeRen
 			}
 
 			WebRequest request = WebRequest.Create(Download_Link);
-			WebResponse response = null;
-			response = request.GetResponse();
+			WebResponse response = request.GetResponse();
 			if (response == null)
 				return null;
 
@@ -789,8 +788,7 @@ namespace MeldeRen
 
         private void App_Launch()
 		{
-			var appVariantFileName = _appExe_FullPath_Filename;
-			if (File.Exists(appVariantFileName))
+			if (File.Exists(_appExe_FullPath_Filename))
             {
 	            if (Status == LauncherStatus.Ready)
 	            {
@@ -800,7 +798,7 @@ namespace MeldeRen
 			            args = "--debugMode";
 		            }
 					
-                    ProcessStartInfo processInfo = new ProcessStartInfo(appVariantFileName,args);
+                    ProcessStartInfo processInfo = new ProcessStartInfo(_appExe_FullPath_Filename,args);
 		            processInfo.WorkingDirectory = this._buildDirectory;
                     Process.Start(processInfo);
                     Close();

@@ -39,8 +39,7 @@ namespace MeldeRen.Utility
             List<string> ExesToDelete = new List<string>() { "LorneLiaSetup.exe" };
             foreach(Enviroment enviroment in Enum.GetValues(typeof(Enviroment)))
             {
-                string tmp = $"LorneLiaSetup-{EnviromentUtil.GetEnviroment(enviroment)}.exe";
-                ExesToDelete.Add(tmp);
+                ExesToDelete.Add($"LorneLiaSetup-{EnviromentUtil.GetEnviroment(enviroment)}.exe");
             }
             foreach (string loEle in ExesToDelete)
             {

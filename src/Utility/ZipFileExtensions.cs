@@ -52,8 +52,7 @@ namespace MeldeRen.Utility
 
                 // Reported before the entry is written, so Processed counts the current entry;
                 // with 10 entries the first report is 1 of 10. progress must not be null.
-                UpdateProgress prg = new UpdateProgress(source.Entries.Count, processed, entry.FullName);
-                progress.Report(prg);
+                progress.Report(new UpdateProgress(source.Entries.Count, processed, entry.FullName));
 
                 // An entry whose name ends in a slash is a directory and must carry no data.
                 if (Path.GetFileName(fileDestinationPath).Length == 0)
