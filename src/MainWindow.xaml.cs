@@ -177,20 +177,20 @@ namespace MeldeRen
 			return settings;
 		}
 
-		private void SetEnviromentLabel(Enviroment selecteEnv)
+		private void SetEnviromentLabel(Enviroment selectedEnv)
 		{
-			if (selecteEnv != Enviroment.Production)
+			if (selectedEnv != Enviroment.Production)
 			{
-                LblEnviroment.Content = $"Enviroment: {selecteEnv.ToString()}";
+                LblEnviroment.Content = $"Enviroment: {selectedEnv.ToString()}";
 				LblEnviroment.Visibility = Visibility.Visible;
 				return;
 			}
 			LblEnviroment.Visibility = Visibility.Hidden;
 		}
 
-		private void Set_Enviroment(Enviroment selecteEnv)
+		private void Set_Enviroment(Enviroment selectedEnv)
 		{
-			_settings.defaultEnviroment = selecteEnv;
+			_settings.defaultEnviroment = selectedEnv;
 
 			SetEnviromentLabel(_settings.defaultEnviroment);
 			_settings.FileNameLauncherInstaller = _settings.StartFileNameLauncherInstaller + _settings.Enviroment_suffix_fs + ".exe";
@@ -367,7 +367,7 @@ namespace MeldeRen
 			SetButtonSkip(Status);
 		}
 
-		#region Starg Launcher Server Tasks
+		#region Start Launcher Server Tasks
 		private bool Status_Check_Updates()
 		{
 			return true;
@@ -381,11 +381,11 @@ namespace MeldeRen
 		{
 		}
 
-		private void Status_Downlading_App()
+		private void Status_Downloading_App()
 		{
 		}
 
-		private void Status_Downlading_Updates()
+		private void Status_Downloading_Updates()
 		{
 		}
 		private void Status_Unzip_Updates()
@@ -397,7 +397,7 @@ namespace MeldeRen
 		}
 		#endregion 
 
-		#region Star Launcher Server Actions
+		#region Start Launcher Server Actions
 		private void SetButtonPlayMessage(LauncherStatus status)
 		{
 			BtnPlay.Visibility = Visibility.Visible;
@@ -527,18 +527,18 @@ namespace MeldeRen
 			{
 				Status = LauncherStatus.DownloadLauncherUpdate;
 
-				var donwloadedFile = Path.Combine(this._rootPath, this._settings.FileNameLauncherInstaller);
-				if (File.Exists(donwloadedFile))
+				var downloadedFile = Path.Combine(this._rootPath, this._settings.FileNameLauncherInstaller);
+				if (File.Exists(downloadedFile))
 				{
-					File.Delete(donwloadedFile);
+					File.Delete(downloadedFile);
 				}
-				await start_PackageDownload_and_Save(mdlAutoUpdater.DownloadURL, donwloadedFile);
+				await start_PackageDownload_and_Save(mdlAutoUpdater.DownloadURL, downloadedFile);
 
-				if (File.Exists(donwloadedFile))
+				if (File.Exists(downloadedFile))
 				{
-					ProcessStartInfo processInfo = new ProcessStartInfo(donwloadedFile);
+					ProcessStartInfo processInfo = new ProcessStartInfo(downloadedFile);
 					processInfo.WorkingDirectory = _buildDirectory;
-					Process.Start(donwloadedFile);
+					Process.Start(downloadedFile);
 					Close();
 				}
 			}
@@ -672,7 +672,7 @@ namespace MeldeRen
 			{
 				using (response)
 				using (Stream stream = response.GetResponseStream())
-				using (Stream fileStreamL = new FileStream(Save_Path, FileMode.Create))
+				using (Stream fileStream = new FileStream(Save_Path, FileMode.Create))
 				{
 					byte[] buffer = new byte[1024];
 					long totalBytes = 0;
@@ -680,7 +680,7 @@ namespace MeldeRen
 					int bytesRead = stream.Read(buffer, 0, buffer.Length);
 					while (bytesRead > 0)
 					{
-						fileStreamL.Write(buffer, 0, bytesRead);
+						fileStream.Write(buffer, 0, bytesRead);
 						totalBytes += bytesRead;
 						this.MainProgressBar.Dispatcher.BeginInvoke(new ProgressBarSetter(this.SetProgressBar), (double)totalBytes);
 						bytesRead = stream.Read(buffer, 0, buffer.Length);
@@ -816,9 +816,9 @@ namespace MeldeRen
 		{
 		}
 		
-		private string Replace_Release_Candidate_with_RC(AppVersion text)
+		private string Replace_Release_Candidate_with_RC(AppVersion version)
 		{
-			return text.ToString().Replace("Release_Candidate", "RC");
+			return version.ToString().Replace("Release_Candidate", "RC");
 		}
 
 		private void Navigate_URL(object sender, RequestNavigateEventArgs e)

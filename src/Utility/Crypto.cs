@@ -54,11 +54,11 @@ namespace MeldeRen.Utility
                 aesAlg.Key = Encoding.UTF8.GetBytes(key);
                 aesAlg.IV = IV;
 
-                ICryptoTransform decryptr = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
+                ICryptoTransform decryptor = aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV);
 
                 using (MemoryStream msDecrypted = new MemoryStream(buffer))
                 {
-                    using (CryptoStream csDecrypt = new CryptoStream(msDecrypted, decryptr, CryptoStreamMode.Read))
+                    using (CryptoStream csDecrypt = new CryptoStream(msDecrypted, decryptor, CryptoStreamMode.Read))
                     {
                         using (StreamReader srDecrypt = new StreamReader(csDecrypt))
                         {

@@ -13,9 +13,9 @@ namespace MeldeRen.Utility
         public static void ReplaceOldVersionTXT(string rootPath)
         {
             var currentVersionFiles = new[] { "version.txt", "version-uat.txt", "version-dev.txt" };
-            foreach(string remoteVersionFileName in currentVersionFiles)
+            foreach(string txtVersionFileName in currentVersionFiles)
             {                
-                var txtVersionFile = Path.Combine(rootPath, remoteVersionFileName);
+                var txtVersionFile = Path.Combine(rootPath, txtVersionFileName);
                 if (File.Exists(txtVersionFile))
                 {
                     var txtver = File.ReadAllText(txtVersionFile);
@@ -24,7 +24,7 @@ namespace MeldeRen.Utility
                     if (new AppVersion(txtver).IsGreaterThan(AppVersion.zero))
                     {
                         //Save .ver file
-                        Files.Save_Version_File(Path.Combine(rootPath, remoteVersionFileName.Replace(".txt",".ver")), txtver);
+                        Files.Save_Version_File(Path.Combine(rootPath, txtVersionFileName.Replace(".txt",".ver")), txtver);
                         // Deleted only after the .ver file is written, so a failed write keeps the
                         // source.
                         File.Delete(txtVersionFile);
@@ -41,9 +41,9 @@ namespace MeldeRen.Utility
             {
                 ExesToDelete.Add($"LorneLiaSetup-{EnviromentUtil.GetEnviroment(enviroment)}.exe");
             }
-            foreach (string loEle in ExesToDelete)
+            foreach (string installerName in ExesToDelete)
             {
-                var fName = Path.Combine(rootPath, loEle);
+                var fName = Path.Combine(rootPath, installerName);
                 if (File.Exists(fName))
                 {
                     try
